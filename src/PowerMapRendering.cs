@@ -1,0 +1,108 @@
+using System.Runtime.InteropServices;
+using UnityEngine;
+
+/// <summary>
+/// ComputeShaderを仲介して整数出力から分布図を作るクラス
+/// </summary>
+public class PowerMapRendering : MonoBehaviour
+{
+    /// <summary>
+    /// マテリアルのシェーダーのtex名
+    /// </summary>
+    [SerializeField]
+    private string m_texPropertyName = "_MainTex";
+
+    /// <summary>
+    /// 色の切り替わり境界
+    /// </summary>
+    [SerializeField]
+    private float m_cutOffValue = 0.1f;
+
+    [SerializeField]
+    private ComputeShader m_shaderSource;
+
+    [SerializeField]
+    private Texture m_colorMapTexSource;
+
+    [SerializeField]
+    private MeshRenderer m_planeRenderer;
+
+    /// <summary>
+    /// 分割数　横
+    /// </summary>
+    [SerializeField]
+    private int m_width = 55;
+
+    /// <summary>
+    /// 分割数　縦
+    /// </summary>
+    [SerializeField]
+    private int m_height = 55;
+
+    /// <summary>
+    /// シェーダー内部の処理関数ID
+    /// </summary>
+    private int m_shaderKernelId;
+
+    /// <summary>
+    /// ComputeShader本体
+    /// </summary>
+    private ComputeShader m_shaderInstance;
+
+    /// <summary>
+    /// ComputeShaderに送る配列についてのバッファ
+    /// </summary>
+    private ComputeBuffer m_shaderBuffer;
+
+    /// <summary>
+    /// ComputeShaderの処理結果を受け取るRenderTexture
+    /// </summary>
+    private RenderTexture m_resultRenderText;
+
+    private void Start()
+    {
+
+        // One float per mesh cell; the shader is dispatched with the same width and height, so
+        // arrays passed to UpdatePowerMap must hold exactly width x height values.
+        int bufferSize = m_width * m_height;
+        // A copy of the shader is made so each plane keeps its own constants and buffer without
+        // overwriting other planes that share the source.
+        m_shaderInstance = Instantiate(m_shaderSource);
+        m_shaderKernelId = m_shaderInstance.FindKernel("GetColorMapTex");
+        m_shaderBuffer = new ComputeBuffer(bufferSize, Marshal.SizeOf(typeof(float)));
+        m_resultRenderText = new RenderTexture(m_width, m_height, 0, RenderTextureFormat.ARGB32);
+        // Random write must be enabled before Create so the compute kernel can write the result
+        // texture.
+        m_resultRenderText.enableRandomWrite = true;
+        m_resultRenderText.Create();
+
+        //定数値送る
+        m_shaderInstance.SetTexture(m_shaderKernelId, "_ColorMapTex", m_colorMapTexSource);
+        m_shaderInstance.SetInt("_ColorMapTexWidth", m_colorMapTexSource.width);
+        m_shaderInstance.SetFloat("_CutOffValue", m_cutOffValue);
+        m_shaderInstance.SetInt("_ResolutionX", m_width);
+        m_shaderInstance.SetInt("_ResolutionY", m_height);
+        m_shaderInstance.SetTexture(m_shaderKernelId, "_ResultTex", m_resultRenderText);
+    }
+
+    /// <summary>
+    /// 分布図の送信
+    /// </summary>
+    /// <param name="powerMap"></param>
+    public void UpdatePowerMap(float[] powerMap)
+    {
+        m_shaderBuffer.SetData(powerMap);
+        m_shaderInstance.SetBuffer(m_shaderKernelId, "_ValueBuffer", m_shaderBuffer);
+        // Thread groups equal to width by height; with the default 55 x 55 that is 3025 groups.
+        m_shaderInstance.Dispatch(m_shaderKernelId, m_width, m_height, 1);
+        m_planeRenderer.material.SetTexture(m_texPropertyName, m_resultRenderText);
+    }
+
+
+    private void OnDisable()
+    {
+        // The buffer is only released here; the texture is not, and a re-enable would not recreate
+        // the buffer because Start runs once.
+        m_shaderBuffer.Release();
+    }
+}

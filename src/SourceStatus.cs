@@ -1,0 +1,5 @@
+public enum SourceStatus
+{
+    Store,
+    InCore
+}
