@@ -118,6 +118,7 @@ public class GraphIndicator : MonoBehaviour
         {
             sendLampAnimator.SetTrigger("SkipSend");
             SourceStrength = sourceStrengthDriver.MaxYParam();
+            sourcePos = sourceStrengthDriver.MaxXParam();
         }
     }
 

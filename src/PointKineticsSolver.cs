@@ -79,6 +79,6 @@ public class PointKineticsSolver
         }
 
         return LargeLambda / pAfter
-            * ((pAfter - pPrev) / Dt + cBufferList.Sum() - cPrevList.Sum() - pInit / LargeLambda * (-InitRho));
+            * ((pAfter - pPrev) / Dt + (cBufferList.Sum() - cPrevList.Sum()) / Dt - pInit / LargeLambda * (-InitRho));
     }
 }
