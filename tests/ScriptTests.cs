@@ -59,7 +59,8 @@ public class CsvParserTests
         Assert.Equal(new[] { (0f, -1f), (10f, 0f) }, dataSet.DataTable.Select(p => (p.XParam, p.YParam)));
 
         Write("RodDataSet", "label,R2,Length\n");
-        Assert.Equal((RodCategory.Default, 1f), (CsvParser.CsvParseToCsvDataSet("RodDataSet").RodCategory, CsvParser.CsvParseToCsvDataSet("RodDataSet").Speed));
+        var unknown = CsvParser.CsvParseToCsvDataSet("RodDataSet");
+        Assert.Equal((RodCategory.Default, 1f), (unknown.RodCategory, unknown.Speed));
     }
 }
 
