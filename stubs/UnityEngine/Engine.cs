@@ -1,6 +1,6 @@
 // Stand-in for the rest of the Unity engine that the scripts call, not Unity's code: logging, maths,
 // the data folder, colours, the lamp's animator and the power map's plain stand-ins for the
-// renderer (shaders, textures, materials), which keep the data handed to them and draw nothing.
+// renderer (shaders, textures, materials), which draw nothing; a ComputeBuffer keeps its values.
 using System;
 using System.IO;
 
