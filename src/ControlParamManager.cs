@@ -118,7 +118,7 @@ public class ControlParamManager : MonoBehaviour
         // Manual inputs are locked while moving so they do not fight the coroutine.
         rod.Slider.interactable = false;
         rod.InputField.interactable = false;
-        while (rod.ButtonSelected == IsSelected.ContinueSelected)
+        while (rod.ButtonSelected == IsSelected.ContinueSelected && !isScram)
         {
             //プロットが終了している場合はスライダーが動作していないため
             if (!graphIndicator.IsPlotData) 
@@ -147,12 +147,13 @@ public class ControlParamManager : MonoBehaviour
             yield return null;
         }
 
-        // Selection is reset only when the rod reached its limit, not when the user deselected it.
+        // Selection is reset only when the rod reached its limit or a scram began, not when the user
+        // deselected it; during a scram the inputs stay locked until the scram ends.
         if(rod.ButtonSelected == IsSelected.ContinueSelected) { 
             rod.SetButtonSelect();
         }
-        rod.Slider.interactable = true;
-        rod.InputField.interactable = true;
+        rod.Slider.interactable = !isScram;
+        rod.InputField.interactable = !isScram;
         // Removing the rod allows a later press to start a new coroutine for it.
         this.continueMoveSliderList.Remove(rod);
     }
@@ -253,7 +254,7 @@ public class ControlParamManager : MonoBehaviour
         float time = 0f;
         float insertValue = 0;
         //すべての棒を対象
-        while (finishedCount < rods.Count)
+        while (finishedCount < rods.Count && insertValue < this.scramDriver.MaxYParam())
         {
             // Each frame moves rods by the increase of the insertion curve, so each rod follows
             // the curve relative to where it started.
@@ -276,8 +277,8 @@ public class ControlParamManager : MonoBehaviour
             }
             yield return null;
 
-            // Time is clamped at the table end so CalcYParam stays in range; after that the
-            // increment is zero, and a rod not yet at its minimum would never finish.
+            // Time is clamped at the table end so CalcYParam stays in range; once the curve is
+            // complete the loop ends, and a rod not yet at its minimum is put there below.
             time += Time.deltaTime * this.graphIndicator.AccelerationRate;
             if(time > scramDriver.MaxXParam()) 
             {

@@ -12,7 +12,7 @@ public static class CsvParser
     /// </summary>
     public static string CsvLoad(string fileName)
     {
-        StreamReader streamReader = new StreamReader(Application.dataPath + "/Resources/" + fileName + ".csv", Encoding.UTF8);
+        using StreamReader streamReader = new StreamReader(Application.dataPath + "/Resources/" + fileName + ".csv", Encoding.UTF8);
         return streamReader.ReadToEnd();
     }
     /// <summary>
@@ -224,7 +224,7 @@ public static class CsvParser
                         {
                             dataSet.RodCategory = (RodCategory)Enum.Parse(typeof(RodCategory), data[i + 2], true);
                         }
-                        catch (ArgumentException e)
+                        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException)
                         {
                             dataSet.RodCategory = RodCategory.Default;
                         }

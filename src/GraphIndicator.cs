@@ -498,9 +498,8 @@ public class GraphIndicator : MonoBehaviour
                     sourcePos = sourceStrengthDriver.MaxXParam();
                 }
                 SourceStrength = sourceStrengthDriver.CalcYParam(sourcePos);
-                // Table time here advances with Dt as an extra factor, while ReturnSource steps
-                // back without it, so sending and returning use different clocks.
-                time += Time.deltaTime * Dt * AccelerationRate;
+                // Table time advances with the simulation clock, as in ReturnSource.
+                time += Time.deltaTime * AccelerationRate;
                 if (time > timePosDriver.MaxXParam())
                 {
                     time = timePosDriver.MaxXParam();

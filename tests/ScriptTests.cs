@@ -61,6 +61,9 @@ public class CsvParserTests
         Write("RodDataSet", "label,R2,Length\n");
         var unknown = CsvParser.CsvParseToCsvDataSet("RodDataSet");
         Assert.Equal((RodCategory.Default, 1f), (unknown.RodCategory, unknown.Speed));
+
+        Write("RodDataSet", "label,R3\n");
+        Assert.Equal(RodCategory.Default, CsvParser.CsvParseToCsvDataSet("RodDataSet").RodCategory);
     }
 }
 

@@ -122,6 +122,19 @@ public class TrainerTests
         player.Run("wait 2");
         Assert.All(new[] { "C1", "C2", "C3" }, name => Assert.Equal((0f, true), (Rod(name).Slider.value, Rod(name).Button.interactable)));
         Assert.Equal(-0.0055f, graph.Rho, 0.000001f);
+
+        // A rod held in continuous move stops at the scram, stays locked while it runs and ends at its minimum.
+        player.Run("hold C2 1.5", "hold Up 0.1", "click Plot", "wait 1", "click Scram");
+        Assert.False(Rod("C2").InputField.interactable);
+        player.Run("wait 2");
+        Assert.Equal((0f, IsSelected.NotSelected), (Rod("C2").Slider.value, Rod("C2").ButtonSelected));
+
+        // A curve that inserts less than a rod is out still ends, with the rod at its minimum.
+        File.WriteAllText(Application.dataPath + "/Resources/Scram.csv", "table\n0,0\n1,50\ntableend\n");
+        var shortCurve = new Player("trainer");
+        PlayerLoop.Frame();
+        shortCurve.Run("type C1 80", "click Scram", "wait 2");
+        Assert.Equal((0f, true), (Rod("C1").Slider.value, Rod("C1").Button.interactable));
     }
 
     [Fact]
@@ -140,7 +153,8 @@ public class TrainerTests
         player.Run("click Return", "click Send", "wait 1");
         Assert.Equal("SendSource", lamp.lastTrigger);
         var sent = Latest("MainChart", 1);
-        player.Run("wait 60");
+        // The travel table's 3 s pass on the simulation clock, as for the return.
+        player.Run("wait 2.5");
         Assert.Equal(("SendFinish", 5500f), (lamp.lastTrigger, graph.SourceStrength));
         Assert.True(Latest("MainChart", 1) > sent + 30);
     }
