@@ -99,10 +99,12 @@ public class PowerMapRendering : MonoBehaviour
     }
 
 
-    private void OnDisable()
+    private void OnDestroy()
     {
-        // The buffer is only released here; the texture is not, and a re-enable would not recreate
-        // the buffer because Start runs once.
+        // Released with the plane, not when it is disabled, because Start runs once and would not
+        // make them again on a re-enable.
         m_shaderBuffer.Release();
+        m_resultRenderText.Release();
+        Destroy(m_shaderInstance);
     }
 }

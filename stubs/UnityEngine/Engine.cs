@@ -92,6 +92,7 @@ namespace UnityEngine
         }
 
         public bool Create() { return true; }
+        public void Release() { }
     }
 
     public class ComputeShader : Object

@@ -37,6 +37,9 @@ namespace UnityEngine
             return (T)map[original];
         }
 
+        /// <summary>The scripts destroy only a ComputeShader copy, which holds nothing here to free.</summary>
+        public static void Destroy(Object obj) { }
+
         public static T FindObjectOfType<T>() where T : Object
         {
             return FindObjectsOfType<T>().FirstOrDefault();
