@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using Shader;
 using UnityEngine;
 
 /// <summary>
@@ -68,7 +69,7 @@ public class PowerMapRendering : MonoBehaviour
         // A copy of the shader is made so each plane keeps its own constants and buffer without
         // overwriting other planes that share the source.
         m_shaderInstance = Instantiate(m_shaderSource);
-        m_shaderKernelId = m_shaderInstance.FindKernel("GetColorMapTex");
+        m_shaderKernelId = m_shaderInstance.FindKernel(ShaderProperty.KERNEL);
         m_shaderBuffer = new ComputeBuffer(bufferSize, Marshal.SizeOf(typeof(float)));
         m_resultRenderText = new RenderTexture(m_width, m_height, 0, RenderTextureFormat.ARGB32);
         // Random write must be enabled before Create so the compute kernel can write the result
@@ -77,12 +78,12 @@ public class PowerMapRendering : MonoBehaviour
         m_resultRenderText.Create();
 
         //定数値送る
-        m_shaderInstance.SetTexture(m_shaderKernelId, "_ColorMapTex", m_colorMapTexSource);
-        m_shaderInstance.SetInt("_ColorMapTexWidth", m_colorMapTexSource.width);
-        m_shaderInstance.SetFloat("_CutOffValue", m_cutOffValue);
-        m_shaderInstance.SetInt("_ResolutionX", m_width);
-        m_shaderInstance.SetInt("_ResolutionY", m_height);
-        m_shaderInstance.SetTexture(m_shaderKernelId, "_ResultTex", m_resultRenderText);
+        m_shaderInstance.SetTexture(m_shaderKernelId, ShaderProperty.COLOR_MAP_TEXT, m_colorMapTexSource);
+        m_shaderInstance.SetInt(ShaderProperty.COLOR_MAP_TEXT_WIDTH, m_colorMapTexSource.width);
+        m_shaderInstance.SetFloat(ShaderProperty.CUT_OFF_VALUE, m_cutOffValue);
+        m_shaderInstance.SetInt(ShaderProperty.RESOLUTION_X, m_width);
+        m_shaderInstance.SetInt(ShaderProperty.RESOLUTION_Y, m_height);
+        m_shaderInstance.SetTexture(m_shaderKernelId, ShaderProperty.RESULT_TEXT, m_resultRenderText);
     }
 
     /// <summary>
@@ -92,7 +93,7 @@ public class PowerMapRendering : MonoBehaviour
     public void UpdatePowerMap(float[] powerMap)
     {
         m_shaderBuffer.SetData(powerMap);
-        m_shaderInstance.SetBuffer(m_shaderKernelId, "_ValueBuffer", m_shaderBuffer);
+        m_shaderInstance.SetBuffer(m_shaderKernelId, ShaderProperty.VALUE_BUFFER, m_shaderBuffer);
         // Thread groups equal to width by height; with the default 55 x 55 that is 3025 groups.
         m_shaderInstance.Dispatch(m_shaderKernelId, m_width, m_height, 1);
         m_planeRenderer.material.SetTexture(m_texPropertyName, m_resultRenderText);
