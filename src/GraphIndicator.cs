@@ -98,14 +98,14 @@ public class GraphIndicator : MonoBehaviour
         //各数値の初期値を計算する部分
         PointKineticsParam pointKineticsParam = CsvParser.CsvParseToPointKineticsParam("PointKineticsParam");
         solver = new PointKineticsSolver(pointKineticsParam);
-        (float, float, SourceStatus, RhoIndicationType, PeriodIndicationType) initParam
+        var initParam
             = CsvParser.CsvParseToInitParam("InitParam");
-        initNeutronCount = initParam.Item1;
+        initNeutronCount = initParam.neutronCount;
         ExcessReactivity
-            = initParam.Item2;
-        sourceStatus = initParam.Item3;
-        RhoIndicationType = initParam.Item4;
-        periodIndicationType = initParam.Item5;
+            = initParam.excessReactivity;
+        sourceStatus = initParam.sourceStatus;
+        RhoIndicationType = initParam.rhoIndicationType;
+        periodIndicationType = initParam.periodIndicationType;
 
 
         //線源強度と時間変化の取得
@@ -371,14 +371,14 @@ public class GraphIndicator : MonoBehaviour
 
                 // Keeps the values from before the step, because the call below replaces pPrev and
                 // cPrevList.
-                float pAfter = pPrev;
-                List<float> cAfterList = cPrevList;
+                float pBefore = pPrev;
+                List<float> cBeforeList = cPrevList;
                 
                 (pPrev, cPrevList) = solver.CalcPointKinetics(pPrev, cPrevList, Rho, SourceStrength);
                 
                 // Period is dt / ln(n_after / n_before). It becomes infinite when the count does
                 // not change, and negative while the count falls.
-                float period = solver.Dt / (Mathf.Log(pPrev) - Mathf.Log(pAfter));
+                float period = solver.Dt / (Mathf.Log(pPrev) - Mathf.Log(pBefore));
                 switch(periodIndicationType)
                 {
                     case PeriodIndicationType.Off:
@@ -393,7 +393,7 @@ public class GraphIndicator : MonoBehaviour
                 }
                 
                 preInverseKineticsValue
-                    = solver.CalcInverseKinetics(pAfter, pPrev, cAfterList, initNeutronCount);
+                    = solver.CalcInverseKinetics(pBefore, pPrev, cBeforeList, initNeutronCount);
             }
             neutronCountText.text = "NeutronCount：" + pPrev.ToString("E3") + " count";
             if(isIntegrated)
