@@ -69,10 +69,8 @@ public class DetectorResponce
 
 		UpdatePrecursorDensities(flux);
 
-		double inverseOut = 0;
-
 		// Divides by the current flux, so a zero detector reading gives infinity or NaN.
-		inverseOut = KineticsParam.LargeLambda / flux * (flux - prevFlux) / KineticsParam.Dt;
+		double inverseOut = KineticsParam.LargeLambda / flux * (flux - prevFlux) / KineticsParam.Dt;
 		for (int i = 0; i < precursorDensities.Length; i++)
 		{
 			inverseOut += KineticsParam.LargeLambda / flux * (precursorDensities[i] - prevPrecursor[i]) / KineticsParam.Dt;

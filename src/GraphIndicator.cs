@@ -653,7 +653,6 @@ public class GraphIndicator : MonoBehaviour
         // name; an existing file is overwritten.
         string fileName = "output" + dateTime.Year + "_" + dateTime.Month + dateTime.Day + "_" + dateTime.Hour + dateTime.Minute + dateTime.Second;
         StreamWriter sw = new StreamWriter(Application.dataPath + "/Resources/" + fileName + ".csv", false, Encoding.GetEncoding("utf-8"));
-        GraphIndicator graphScript = FindObjectOfType<GraphIndicator>();
         sw.WriteLine("CurremtTime,NeutronCount,Rho");
 
         foreach(DynamicData datas in PointKineticsDatas)

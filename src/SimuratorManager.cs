@@ -94,7 +94,6 @@ public class SimuratorManager : MonoBehaviour
             // Each call advances kinetics state by one Dt, so exactly one call per solver step is
             // required.
             var inverse = m_detectorResponce.CalcInverseKinetics(detectorReaction);
-            var max = thermalflux.Max();
 
             m_renderingManager.RenderPowerMap(powerDist, powerDistMax);
             m_simulatorOutput.OutputDatas.Add(new OutputData(time,m_slider.value, inverse));
