@@ -30,28 +30,28 @@ public class DLLExport : MonoBehaviour
     [DllImport("Mordred_Dll.dll")]
     private static extern double GetTotalReaction(System.IntPtr mysolver);
 
-    System.IntPtr intPtr;
+    System.IntPtr solver;
 
     
     void Awake()
     {
-        intPtr = CreateExport("./Assets/LMW_Bank1.xml");
+        solver = CreateExport("./Assets/LMW_Bank1.xml");
     }
 
  
     public void Setup(float initrodpos)
     {
-        Setup(intPtr, initrodpos);
+        Setup(solver, initrodpos);
     }
 
     public double RunOneStep(float rodpos)
     {
-        return RunOneStepTotalPower(intPtr,rodpos);
+        return RunOneStepTotalPower(solver,rodpos);
     }
 
     public double[] RunOneStepDist(float rodpos)
     {
-        var buffer=  RunOneStepPowerDist(intPtr, rodpos);
+        var buffer=  RunOneStepPowerDist(solver, rodpos);
         // The solver's power buffer is copied out as 302500 doubles, matching 55 x 55 x 100 mesh
         // cells; a differing native size would misread memory.
         var dist = new double[302500];
@@ -61,7 +61,7 @@ public class DLLExport : MonoBehaviour
 
     public double[] GetFlux()
     {
-        var buffer = GetReconstructFlux(intPtr);
+        var buffer = GetReconstructFlux(solver);
         // Twice the mesh size: fast flux in the first 302500 entries, thermal flux in the next
         // 302500, as SimuratorManager splits them.
         var flux = new double[605000];

@@ -1,15 +1,15 @@
 /// <summary>
-/// One sample over time; the constructor's power argument is stored as NeutronCount.
+/// One sample over time.
 /// </summary>
 public class DynamicData
 {
     public float Time { get; set; }
     public float NeutronCount { get; set; }
     public float Rho { get; set; }
-    public DynamicData(float time, float power, float rho)
+    public DynamicData(float time, float neutronCount, float rho)
     {
         this.Time = time;
-        this.NeutronCount = power;
+        this.NeutronCount = neutronCount;
         this.Rho = rho;
     }
 }
